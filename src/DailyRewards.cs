@@ -1,0 +1,47 @@
+using Dallefen;
+using System;
+using UnityEngine;
+
+
+public class DailyRewards
+{
+    public static float getDaysFrom(long startTime)
+    {
+        // Float division keeps fractions: 129,600,000 ms gives 1.5 days.
+        return ((CurrentTimeMillis - startTime) / 1000f / 60f / 60f / 24f);
+    }
+    public static float getMinutesFrom(long startTime)
+    {
+        return ((CurrentTimeMillis - startTime) / 1000f / 60f);
+    }
+    public static long getCurrentMinutes()
+    {
+        // Integer division truncates to whole hours: 7,199,999 ms gives 1.
+        long time = (CurrentTimeMillis) / 1000 / 60 / 60;
+        return time;
+    }
+    public static long CurrentTimeMillis
+    {
+        get
+        {
+            
+                if (!NetworkTools.i.INTERNET)
+                {
+                    Debug.Log("LOCAL TIME");
+                    // Milliseconds counted from DateTime's year-one origin, not from a network
+                    // source.
+                    return (DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond);
+                }
+                else
+                {
+                Debug.Log("INTERNET TIME");
+               
+                    long time = NetworkTools.i.networkTime;
+                    return time;
+                }
+
+            
+        }
+    }
+
+}
