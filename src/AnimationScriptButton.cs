@@ -368,9 +368,9 @@ public class AnimationScriptButton : AnimationScriptBase {
 
         if (changeTextColor && textComponent != null){
             if(!reverseColorBehaviour){
-                textComponent.color = onTextRGB;
-            } else {
                 textComponent.color = offTextRGB;
+            } else {
+                textComponent.color = onTextRGB;
             }
         }
             

@@ -397,10 +397,7 @@ public class GameController : MonoBehaviour
     public static void changeGameState(GameState newState)
     {
 
-        // Leaving IDLE records SPINNING as the previous state instead of IDLE. So previousState is
-        // never IDLE after this line, and onHideSubmenu, which restores previousState, cannot go
-        // back to IDLE through it.
-        previousState = (currentState == GameState.IDLE) ? GameState.SPINNING : currentState;
+        previousState = currentState;
         currentState = newState;
         Log.l("NewGamestate: " + currentState + " && PreviousState: " + previousState);
         switch (newState)
