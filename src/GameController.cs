@@ -179,8 +179,9 @@ public class GameController : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         // The bars' rigid bodies start only after the intro has played for half a second.
         gameBarsController.wakeUpRigidBodies();
-        // A win waiting to be taken from a restored session is kept. Any other state starts idle.
-        if (currentState != GameState.SPINNING_FINISHED_TAKEWIN)
+        // A win waiting to be taken from a restored session, or a daily reward window already
+        // opened by the time check, is kept. Any other state starts idle.
+        if (currentState != GameState.SPINNING_FINISHED_TAKEWIN && currentState != GameState.SPINNING_FINISHED_CHESTS)
         {
             changeGameState(GameState.IDLE);
         }
@@ -743,10 +744,8 @@ public class GameController : MonoBehaviour
         }
         else if (PlayerController.Data.numberOfFreeSpins > 0)
         {
-            // During free spins the win adds onto the running total from earlier free spins. The
-            // animated increments were added on top during the loop, so this result can exceed
-            // tempCoins plus the win.
-            PlayerController.Data.currentWin = PlayerController.Data.currentWin + getCurrentWin();
+            // During free spins the win adds onto the running total from earlier free spins.
+            PlayerController.Data.currentWin = ((int) tempCoins) + getCurrentWin();
         }
         else
         {
