@@ -28,6 +28,7 @@ namespace Example
         readonly Scene s;
         readonly TextWriter output;
         readonly Dictionary<string, (GameObject button, Action click)> taps;
+        readonly Dictionary<string, (int min, int max, Func<int, GameObject> button, Action<int> click)> numbered;
 
         public Runner(Scene scene, TextWriter output)
         {
@@ -74,6 +75,13 @@ namespace Example
                 ["lost-yes"] = (scene.lostYesButton, g.yesResetLostGame),
                 ["lost-no"] = (scene.lostNoButton, g.noResetLostGame),
             };
+            numbered = new Dictionary<string, (int, int, Func<int, GameObject>, Action<int>)>
+            {
+                ["payline"] = (1, 9, n => scene.paylineButtons[n - 1], g.PaylineClicked),
+                ["chest"] = (0, 4, n => scene.chests.chests[n].gameObject, scene.chests.chestSelected),
+                ["daily"] = (0, 14, n => scene.daily.chests[n].gameObject, scene.daily.chestSelected),
+                ["lang"] = (0, 5, n => m.langButtonsList[n].gameObject, m.OnChangeLanguage),
+            };
         }
 
         /// <summary>
@@ -95,34 +103,6 @@ namespace Example
             string cmd = a[0].ToLowerInvariant();
             switch (cmd)
             {
-                case "payline":
-                    if (!Number(a, 1, 9, out n))
-                    {
-                        return true;
-                    }
-                    Tap(s.paylineButtons[n - 1], () => s.game.PaylineClicked(n));
-                    break;
-                case "chest":
-                    if (!Number(a, 0, 4, out n))
-                    {
-                        return true;
-                    }
-                    Tap(s.chests.chests[n].gameObject, () => s.chests.chestSelected(n));
-                    break;
-                case "daily":
-                    if (!Number(a, 0, 14, out n))
-                    {
-                        return true;
-                    }
-                    Tap(s.daily.chests[n].gameObject, () => s.daily.chestSelected(n));
-                    break;
-                case "lang":
-                    if (!Number(a, 0, 5, out n))
-                    {
-                        return true;
-                    }
-                    Tap(s.menu.langButtonsList[n].gameObject, () => s.menu.OnChangeLanguage(n));
-                    break;
                 case "press":
                     bool plus = a.Length > 1 && a[1] == "plus";
                     if (a.Length != 3 || (!plus && a[1] != "minus") || !Seconds(a[2], out float held))
@@ -165,6 +145,15 @@ namespace Example
                     output.WriteLine(Help);
                     return true;
                 default:
+                    if (numbered.TryGetValue(cmd, out var tap))
+                    {
+                        if (!Number(a, tap.min, tap.max, out n))
+                        {
+                            return true;
+                        }
+                        Tap(tap.button(n), () => tap.click(n));
+                        break;
+                    }
                     if (!taps.ContainsKey(cmd) || a.Length != 1)
                     {
                         output.WriteLine("Not a command: '" + line.Trim() + "' (help lists the commands)");
