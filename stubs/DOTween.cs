@@ -281,9 +281,11 @@ namespace DG.Tweening
             return new Vector3(x, 0f, 0f);
         }
 
-        private static Vector3 Y(float y)
+        // A tween of one number of the target: only that component is written, so tweens of the
+        // other components can run beside it.
+        private static Tweener Single(UnityEngine.Object target, float duration, Func<float> getter, Action<float> setter, float endValue)
         {
-            return new Vector3(0f, y, 0f);
+            return new Tweener(target, duration, () => X(getter()), v => setter(v.x), To(X(endValue)));
         }
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
@@ -293,14 +295,7 @@ namespace DG.Tweening
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
         {
-            return new Tweener(target, duration, () => Y(target.position.y),
-                v =>
-                {
-                    Vector3 p = target.position;
-                    p.y = v.y;
-                    target.position = p;
-                },
-                To(Y(endValue)));
+            return Single(target, duration, () => target.position.y, v => target.position = new Vector3(target.position.x, v, target.position.z), endValue);
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
@@ -310,26 +305,12 @@ namespace DG.Tweening
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
         {
-            return new Tweener(target, duration, () => X(target.localPosition.x),
-                v =>
-                {
-                    Vector3 p = target.localPosition;
-                    p.x = v.x;
-                    target.localPosition = p;
-                },
-                To(X(endValue)));
+            return Single(target, duration, () => target.localPosition.x, v => target.localPosition = new Vector3(v, target.localPosition.y, target.localPosition.z), endValue);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
         {
-            return new Tweener(target, duration, () => Y(target.localPosition.y),
-                v =>
-                {
-                    Vector3 p = target.localPosition;
-                    p.y = v.y;
-                    target.localPosition = p;
-                },
-                To(Y(endValue)));
+            return Single(target, duration, () => target.localPosition.y, v => target.localPosition = new Vector3(target.localPosition.x, v, target.localPosition.z), endValue);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
@@ -344,26 +325,12 @@ namespace DG.Tweening
 
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
         {
-            return new Tweener(target, duration, () => X(target.localScale.x),
-                v =>
-                {
-                    Vector3 s = target.localScale;
-                    s.x = v.x;
-                    target.localScale = s;
-                },
-                To(X(endValue)));
+            return Single(target, duration, () => target.localScale.x, v => target.localScale = new Vector3(v, target.localScale.y, target.localScale.z), endValue);
         }
 
         public static Tweener DOScaleY(this Transform target, float endValue, float duration)
         {
-            return new Tweener(target, duration, () => Y(target.localScale.y),
-                v =>
-                {
-                    Vector3 s = target.localScale;
-                    s.y = v.y;
-                    target.localScale = s;
-                },
-                To(Y(endValue)));
+            return Single(target, duration, () => target.localScale.y, v => target.localScale = new Vector3(target.localScale.x, v, target.localScale.z), endValue);
         }
 
         // Random offsets in x and y around the start position, ending exactly on it.
@@ -411,14 +378,7 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this Image target, float endValue, float duration)
         {
-            return new Tweener(target, duration, () => X(target.color.a),
-                v =>
-                {
-                    Color c = target.color;
-                    c.a = v.x;
-                    target.color = c;
-                },
-                To(X(endValue)));
+            return Single(target, duration, () => target.color.a, v => target.color = new Color(target.color.r, target.color.g, target.color.b, v), endValue);
         }
 
         public static int DORewind(this Transform target, bool includeDelay = true)
