@@ -176,13 +176,19 @@ namespace Example
         }
 
         /// <summary>
-        /// A finger's tap: only on a button that is on screen, and it counts as input that frame.
+        /// A finger's tap: only on an interactable button that is on screen, and it counts as input that frame.
         /// </summary>
         bool Tap(GameObject button, Action click)
         {
             if (!s.IsOnScreen(button))
             {
                 output.WriteLine("(" + button.name + " is not on screen)");
+                return false;
+            }
+            Button ui = button.GetComponent<Button>();
+            if (ui != null && !ui.interactable)
+            {
+                output.WriteLine("(" + button.name + " is not interactable)");
                 return false;
             }
             // The tutorial overlay takes every tap but the dialog's and those of buttons the

@@ -755,6 +755,7 @@ public class GameController : MonoBehaviour
         }
         TextController.Texts.reloadCoinsValues();
         winText.setOffState();
+        paytableButton.GetComponent<Button>().interactable = true;
         yield return new WaitForSeconds(0.2f);
         // A bonus round waits until free spins are used up. Until then, free spins keep chaining
         // through SpinClickHandle.

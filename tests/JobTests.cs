@@ -205,6 +205,11 @@ public class JobTests
         Assert.False(play.Game.paytablePaylinesWindow.activeInHierarchy);
         play.Do("spin");
         Assert.Equal(995, Data.coins);
+
+        play.Draw(CHERRY);
+        play.Do("wait 5", "spin", "wait 5", "take", "paytable");
+        Assert.Equal(GameState.PAYTABLE, GameController.currentState);
+        Assert.True(play.Game.paytablePaylinesWindow.activeInHierarchy);
     }
 
     [Fact]
