@@ -95,6 +95,9 @@ public class AnimationScriptButton : AnimationScriptBase {
         // With fadeTest, the argument is ignored and the button always fades to off.
         if(fadeTest){
 
+            if(startBlinkingCoroutine != null){
+                StopCoroutine(startBlinkingCoroutine);
+            }
             if(fadeCoroutine != null){
                 StopCoroutine(fadeCoroutine);
             }
@@ -164,9 +167,9 @@ public class AnimationScriptButton : AnimationScriptBase {
             if(numOfBlinkTimes != -1){
                 //if number of blinks has reached
                 if(numOfBlinkTimes == blinkCounter){
-                    // Without fadeTest, this stops this coroutine at its next yield and leaves the
-                    // button on. With a count of n, that happens after n + 1 toggles, since the
-                    // counter starts at 0.
+                    // This stops this coroutine at its next yield and leaves the button on, or
+                    // fading off with fadeTest. With a count of n, that happens after n + 1
+                    // toggles, since the counter starts at 0.
                     stopAnimation(true);
                 }
             }
@@ -243,20 +246,20 @@ public class AnimationScriptButton : AnimationScriptBase {
 
                     if (changeTextColor) {
                         // Each channel steps by its share toward the other end colour. The
-                        // comparison picks the sign, because the diffs can be negative.
-                        if (onTextRGB.r > offTextRGB.r) {
+                        // diffs carry their sign; reverseColorBehaviour swaps the end colours.
+                        if (reverseColorBehaviour) {
                             currTextRGB.r -= diffR;
                         } else {
                             currTextRGB.r += diffR;
                         }
 
-                        if (onTextRGB.g > offTextRGB.g) {
+                        if (reverseColorBehaviour) {
                             currTextRGB.g -= diffG;
                         } else {
                             currTextRGB.g += diffG;
                         }
 
-                        if (onTextRGB.b > offTextRGB.b) {
+                        if (reverseColorBehaviour) {
                             currTextRGB.b -= diffB;
                         } else {
                             currTextRGB.b += diffB;
@@ -272,19 +275,19 @@ public class AnimationScriptButton : AnimationScriptBase {
                 }
 
                     if (changeTextColor) {
-                        if (onTextRGB.r > offTextRGB.r) {
+                        if (reverseColorBehaviour) {
                             currTextRGB.r += diffR;
                         } else {
                             currTextRGB.r -= diffR;
                         }
 
-                        if (onTextRGB.g > offTextRGB.g) {
+                        if (reverseColorBehaviour) {
                             currTextRGB.g += diffG;
                         } else {
                             currTextRGB.g -= diffG;
                         }
 
-                        if (onTextRGB.b > offTextRGB.b) {
+                        if (reverseColorBehaviour) {
                             currTextRGB.b += diffB;
                         } else {
                             currTextRGB.b -= diffB;

@@ -59,7 +59,7 @@ public class AnimationSubscreen : MonoBehaviour {
 				transform.DOMove (defaultPosition, 0.15f).SetLoops (1).SetEase (Ease.Linear);
 			});
 		} else {
-			transform.DOLocalMove (defaultPosition, 0.15f).SetLoops (1).SetEase (Ease.Linear);	
+			transform.DOMove (defaultPosition, 0.15f).SetLoops (1).SetEase (Ease.Linear);	
 		}
 
 

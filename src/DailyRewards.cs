@@ -25,7 +25,8 @@ public class DailyRewards
         get
         {
             
-                if (!NetworkTools.i.INTERNET)
+                // A networkTime of 0 means no reply yet, or a failed or unparsable one.
+                if (!NetworkTools.i.INTERNET || NetworkTools.i.networkTime == 0)
                 {
                     Debug.Log("LOCAL TIME");
                     // Milliseconds counted from DateTime's year-one origin, not from a network

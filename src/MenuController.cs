@@ -114,6 +114,7 @@ public class MenuController : MonoBehaviour
     public void OnOptionsBackClicked()
     {
         hideOptions();
+        StartCoroutine("resetSubstateAfterDelay");
     }
 
     public void OnInstructionClicked()
@@ -453,10 +454,11 @@ public class MenuController : MonoBehaviour
     IEnumerator resetSubstateAfterDelay()
     {
         // The 0.5s delay outlasts the hide tween (0.15s plus 0.1s), so a quick second Escape still
-        // sees the old state.
+        // sees the old state and starts a second reset, which falls back from the same state.
+        int hiddenState = subState;
         yield return new WaitForSeconds(0.5f);
         // A submenu of options returns to OPTIONS; anything else returns to the main menu.
-        if (subState == LANGUAGES || subState == ABOUT || subState == RESET)
+        if (hiddenState == LANGUAGES || hiddenState == ABOUT || hiddenState == RESET)
         {
             subState = OPTIONS;
         }

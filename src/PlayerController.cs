@@ -195,7 +195,7 @@ public class PlayerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Accepts only PlayerData by its full name; any other type name throws, so Load fails.
+    /// Accepts only PlayerData by its full name; any other type name throws, so Load returns false.
     /// </summary>
     private sealed class PlayerDataBinder : SerializationBinder
     {
@@ -444,7 +444,8 @@ public class PlayerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns false only when no save exists; a file that cannot be read throws.
+    /// Returns false when no save exists or it cannot be read, such as a truncated file or another
+    /// type, so the game starts a new save.
     /// </summary>
     public static bool Load()
     {
@@ -453,8 +454,18 @@ public class PlayerController : MonoBehaviour
             bf = new BinaryFormatter();
             bf.Binder = new PlayerDataBinder();
             FileStream file = File.Open(Application.persistentDataPath + "/save_lsm.gd", FileMode.Open);
-            PlayerController.Data = (PlayerData)bf.Deserialize(file);
-            file.Close();
+            try
+            {
+                PlayerController.Data = (PlayerData)bf.Deserialize(file);
+            }
+            catch (SerializationException)
+            {
+                return false;
+            }
+            finally
+            {
+                file.Close();
+            }
             // Brings the loaded bet back within the loaded coins before the texts are shown.
             Player.recalculateValues();
             TextController.Texts.reloadCoinsValues();

@@ -35,6 +35,11 @@ public class JobTests
             PlayerController.Save();
             play.Start();
             Assert.Equal(777, Data.coins);
+
+            string save = Path.Combine(play.Dir, "save_lsm.gd");
+            File.WriteAllBytes(save, File.ReadAllBytes(save)[..100]);
+            play.Start();
+            Assert.Equal(1000, Data.coins);
         }
         finally
         {
@@ -83,6 +88,29 @@ public class JobTests
     public void HeldReelsKeepTheirSymbolsAndAThirdHoldIsRefused()
     {
         using Play play = Play.Playing();
+        AnimationScriptButton blink = play.Game.hold0button.GetComponent<AnimationScriptButton>();
+        blink.startAnimation(1);
+        play.Do("wait 1");
+        for (int i = 0; i < 20; i++)
+        {
+            Host.Run(0.1f);
+            Assert.InRange(blink.overlayImage.color.a, -0.01f, 0.01f);
+        }
+        (blink.changeTextColor, blink.onTextColor, blink.offTextColor) = (true, 3, 1);
+        blink.textComponent = new GameObject("HoldLabel").AddComponent<UnityEngine.UI.Text>();
+        blink.setNewOnState();
+        play.Do("wait 1");
+        Assert.Equal(blink.onTextRGB.g, blink.textComponent.color.g, 3);
+        Assert.Equal(blink.onTextRGB.b, blink.textComponent.color.b, 3);
+        blink.setNewOffState();
+        play.Do("wait 1");
+        Assert.Equal(blink.offTextRGB.b, blink.textComponent.color.b, 3);
+        AnimationScriptButton spin = play.Game.spinButton.GetComponent<AnimationScriptButton>();
+        (spin.changeTextColor, spin.onTextColor, spin.offTextColor, spin.textComponent) = (true, 3, 1, blink.textComponent);
+        spin.setOffState();
+        Assert.Equal(spin.offTextRGB, spin.textComponent.color);
+        (blink.textComponent, spin.textComponent) = (null, null);
+
         play.Draw(CHERRY, LEMON, PLUM, MELON);
         for (int i = 0; i < 20 && !play.Game.canHold; i++)
         {
@@ -279,6 +307,9 @@ public class JobTests
         long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
         Assert.InRange(Dallefen.NetworkTools.i.networkTime - now, 3 * 86400000L - 60000, 3 * 86400000L + 60000);
         Assert.Equal(Dallefen.NetworkTools.i.networkTime, DailyRewards.CurrentTimeMillis);
+        Dallefen.NetworkTools.i.URL = "http://127.0.0.1:1/";
+        play.Do("wait 6");
+        Assert.InRange(DailyRewards.CurrentTimeMillis - now, 0, 60000);
         Application.internetReachability = NetworkReachability.NotReachable;
         play.Do("wait 1");
         Assert.InRange(DailyRewards.CurrentTimeMillis - now, 0, 60000);

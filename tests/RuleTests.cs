@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Example;
 using UnityEngine;
@@ -156,6 +155,6 @@ public class RuleTests
             new BinaryFormatter().Serialize(file, new List<int> { 1000 });
 #pragma warning restore SYSLIB0011
         }
-        Assert.Throws<SerializationException>(() => PlayerController.Load());
+        Assert.False(PlayerController.Load());
     }
 }

@@ -137,6 +137,7 @@ namespace Dallefen
 
             // If parsing fails, TryParse sets networkTime to 0, which then shows the local time.
             long.TryParse(www.text, out networkTime);
+            www.Dispose();
 
             networkTimeParsed = GetDateTimeFromMillis(networkTime).ToLongTimeString();
 

@@ -157,7 +157,7 @@ namespace UnityEngine
     }
 
     // A real HTTP GET done at construction; text is the body, or "" on any failure.
-    public sealed class WWW
+    public sealed class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(3) };
 
@@ -176,6 +176,11 @@ namespace UnityEngine
         public string text { get; }
 
         public bool isDone => true;
+
+        // Nothing is held once the request has ended.
+        public void Dispose()
+        {
+        }
     }
 
     // Only java/util/Locale getDefault().toString(), answered from the process culture (e.g. "pt_BR").
