@@ -479,13 +479,13 @@ public class GameController : MonoBehaviour
                 break;
             case GameState.SPINNING:
 
-                Game.turnOfButtonsWhilePlaying();
+                Game.turnOffButtonsWhilePlaying();
                 break;
             case GameState.SPINNING_FINISHED:
                 Game.handleSpinFinished();
                 break;
             case GameState.SPINNING_FINISHED_TAKEWIN:
-                Game.turnOfButtonsWhilePlaying();
+                Game.turnOffButtonsWhilePlaying();
                 // During free spins the win stays on the meter and the next spin starts at once.
                 // Holds are cleared because they are not allowed during free spins.
                 if (PlayerController.Data.numberOfFreeSpins > 0)
@@ -943,7 +943,7 @@ public class GameController : MonoBehaviour
         minusButtonAnim.startAnimation();
     }
 
-    void turnOfButtonsWhilePlaying()
+    void turnOffButtonsWhilePlaying()
     {
         spinButtonAnim.stopAnimation();
         lineButtonAnim.stopAnimation();

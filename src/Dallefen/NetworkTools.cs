@@ -21,7 +21,7 @@ namespace Dallefen
         public Action onInternetDisabled;
         public Action onTimeReceived;
 
-        private Coroutine newtorkTimeCoroutine;
+        private Coroutine networkTimeCoroutine;
 
         private void Awake()
         {
@@ -48,12 +48,12 @@ namespace Dallefen
 
         public void RestartNetworkTimeCheck()
         {
-            if (newtorkTimeCoroutine != null)
+            if (networkTimeCoroutine != null)
             {
-                StopCoroutine(newtorkTimeCoroutine);
+                StopCoroutine(networkTimeCoroutine);
             }
 
-            newtorkTimeCoroutine = StartCoroutine(NetworkTimeReceiver());
+            networkTimeCoroutine = StartCoroutine(NetworkTimeReceiver());
         }
 
         IEnumerator NetworkCheck()
