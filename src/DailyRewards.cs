@@ -14,11 +14,10 @@ public class DailyRewards
     {
         return ((CurrentTimeMillis - startTime) / 1000f / 60f);
     }
-    public static long getCurrentMinutes()
+    public static long getCurrentHours()
     {
         // Integer division truncates to whole hours: 7,199,999 ms gives 1.
-        long time = (CurrentTimeMillis) / 1000 / 60 / 60;
-        return time;
+        return CurrentTimeMillis / 1000 / 60 / 60;
     }
     public static long CurrentTimeMillis
     {
@@ -37,8 +36,7 @@ public class DailyRewards
                 {
                 Debug.Log("INTERNET TIME");
                
-                    long time = NetworkTools.i.networkTime;
-                    return time;
+                    return NetworkTools.i.networkTime;
                 }
 
             
