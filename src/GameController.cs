@@ -708,7 +708,7 @@ public class GameController : MonoBehaviour
         {
             // When doubling, the count-up covers the whole current win, so it ends at twice the
             // old amount. Example: currentWin 40 at 30 fps gives delta 1.33, cast to 1, over 30
-            // frames, then line 675 sets 80.
+            // frames, then the assignment after the loop sets 80.
             delta = PlayerController.Data.currentWin / (float) Application.targetFrameRate;
         }
         else
@@ -740,18 +740,18 @@ public class GameController : MonoBehaviour
 
             // tempCoins holds the win from before the count-up, so the doubled value never
             // includes the animated increments.
-            PlayerController.Data.currentWin = ((int) tempCoins) * 2;
+            PlayerController.Data.currentWin = tempCoins * 2;
         }
         else if (PlayerController.Data.numberOfFreeSpins > 0)
         {
             // During free spins the win adds onto the running total from earlier free spins.
-            PlayerController.Data.currentWin = ((int) tempCoins) + getCurrentWin();
+            PlayerController.Data.currentWin = tempCoins + getCurrentWin();
         }
         else
         {
             // This overwrites the animated increments with the exact sum of the earlier win and
             // this spin's win.
-            PlayerController.Data.currentWin = ((int) tempCoins) + getCurrentWin();
+            PlayerController.Data.currentWin = tempCoins + getCurrentWin();
         }
         TextController.Texts.reloadCoinsValues();
         winText.setOffState();
@@ -803,7 +803,7 @@ public class GameController : MonoBehaviour
         int tempCoins = 0;
         float delta = 0f;
         tempCoins = PlayerController.Data.currentWin;
-        delta = (float) amount / (float) Application.targetFrameRate;
+        delta = (float) amount / Application.targetFrameRate;
         if (delta < 1)
         {
             delta = 1;
@@ -817,7 +817,7 @@ public class GameController : MonoBehaviour
         }
         // The exact total replaces the truncated per-frame steps. Example: amount 100 at 30 fps
         // gives delta 3.33, cast to 3, so 90 coins are animated and this line sets the full 100.
-        PlayerController.Data.currentWin = amount + (int) tempCoins;
+        PlayerController.Data.currentWin = amount + tempCoins;
         TextController.Texts.reloadCoinsValues();
         winText.setOffState();
         if (takeWin)
@@ -867,7 +867,7 @@ public class GameController : MonoBehaviour
         int currentWinTemp = 0;
         // The win drains into the balance over at most targetFrameRate frames, at least one coin
         // per frame.
-        deltaC = (float) PlayerController.Data.currentWin / (float) Application.targetFrameRate;
+        deltaC = (float) PlayerController.Data.currentWin / Application.targetFrameRate;
         if (deltaC < 1)
         {
             deltaC = 1;
@@ -890,7 +890,7 @@ public class GameController : MonoBehaviour
         {
             // The balance is set from the values saved before the loop, so truncation during the
             // animation never loses or adds coins.
-            PlayerController.Data.coins = ((int) tempCoins) + (int) currentWinTemp;
+            PlayerController.Data.coins = tempCoins + currentWinTemp;
         }
         // With removeOnly set, the win is cleared without being credited, which is the path
         // removeWinCoins uses.
@@ -909,9 +909,9 @@ public class GameController : MonoBehaviour
         float deltaC = 0f;
         int tempCoins = 0;
         // This always spreads over 60 frames, matching the targetFrameRate of 60 set by
-        // SpinClickHandle. Example: bet 150 removes 2 per frame for 60 frames, then line 839 sets
-        // the exact value.
-        deltaC = value / (float) 60;
+        // SpinClickHandle. Example: bet 150 removes 2 per frame for 60 frames, then the
+        // assignment after the loop sets the exact value.
+        deltaC = value / 60f;
         if (deltaC < 1)
         {
             deltaC = 1;
@@ -926,7 +926,7 @@ public class GameController : MonoBehaviour
         }
 
         // The exact deduction is taken from the balance captured before the animation.
-        PlayerController.Data.coins = ((int) tempCoins) - value;
+        PlayerController.Data.coins = tempCoins - value;
         TextController.Texts.reloadCoinsValues();
         coinsText.setOffState();
     }
