@@ -19,7 +19,6 @@ public class AnimationSubscreen : MonoBehaviour {
 	}
 
 	public void HidePaylines (bool doNotChangeBg = false) {
-		int n = 1;
 		if (background != null && !doNotChangeBg) {
 			// 1920 matches the reference canvas height, moving the backdrop a full screen up
 			// before it is deactivated.
@@ -29,7 +28,7 @@ public class AnimationSubscreen : MonoBehaviour {
 		}
 		
 		
-		transform.DOMove(defaultPosition, 0.1f).SetLoops(n).SetEase(Ease.Linear)
+		transform.DOMove(defaultPosition, 0.1f).SetLoops(1).SetEase(Ease.Linear)
 			.OnComplete(delegate() {
 				if(!doNotChangeBg) {
 					// Skipped when the backdrop is kept, so the submenu-hidden callback only fires
@@ -41,12 +40,12 @@ public class AnimationSubscreen : MonoBehaviour {
 	}
 
 	public void HideDialogRightAndShow(){
-		var nwp = defaultPosition;
+		var rightPosition = defaultPosition;
 		// Mirrors an off-screen left start to the right side, so the panel leaves rightwards and
 		// then reappears from its original side.
-		nwp.x = Math.Abs (defaultPosition.x);
+		rightPosition.x = Math.Abs (defaultPosition.x);
 		if (fadeEffect) {transform.DOScaleY (0.02f, 0f);}
-		transform.DOMove (nwp, 0.2f).SetLoops (1).SetEase (Ease.Linear).OnComplete (delegate {
+		transform.DOMove (rightPosition, 0.2f).SetLoops (1).SetEase (Ease.Linear).OnComplete (delegate {
 			gameObject.transform.GetComponent<RectTransform> ().position = defaultPosition;
 			ShowDialog ();
 		});
