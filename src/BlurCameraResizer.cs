@@ -35,7 +35,7 @@ public class BlurCameraResizer : MonoBehaviour {
 	float adjustedObjectX;
 	float deltaXleftOrigin;
 
-	float ratio1vsratio2 = 1f;
+	float aspectToLayoutRatio = 1f;
 
 	// Use this for initialization
 	public void Start () {
@@ -50,12 +50,12 @@ public class BlurCameraResizer : MonoBehaviour {
 		currentScreenRatio = (float)Screen.width / Screen.height;
 		// Compares the actual aspect with the 9:16 layout; 1.0 means the screen matches the
 		// reference. For a 1080x2340 screen, 0.4615/0.5625 ≈ 0.82.
-		ratio1vsratio2 = currentScreenRatio / VIEWPORT_SCREEN_RATIO;
-		Log.l ("P1/P2: " + ratio1vsratio2);
+		aspectToLayoutRatio = currentScreenRatio / VIEWPORT_SCREEN_RATIO;
+		Log.l ("P1/P2: " + aspectToLayoutRatio);
 
 		// Width the 9:16 content occupies in screen pixels, scaled back from the reference 1080
 		// design width.
-		adjustedGameContentWidth = Screen.width / ratio1vsratio2;
+		adjustedGameContentWidth = Screen.width / aspectToLayoutRatio;
 		Log.l ("Real W: " + Screen.width + " Adjusted W: " + adjustedGameContentWidth);
 
 		adjustedObjectWidth = adjustedGameContentWidth / ORIGIN_W * targetObjectRect.rect.width;
@@ -74,7 +74,7 @@ public class BlurCameraResizer : MonoBehaviour {
 
 		// Y and H keep their reference values; only horizontal placement and width follow the
 		// aspect.
-		newViewPort_W = VIEWPORT_W / ratio1vsratio2;
+		newViewPort_W = VIEWPORT_W / aspectToLayoutRatio;
 
 		cam.rect = new Rect (newViewPort_X, newViewPort_Y, newViewPort_W, newViewPort_H);
 	}

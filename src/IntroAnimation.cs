@@ -5,7 +5,7 @@ using System.Collections;
 
 public class IntroAnimation : MonoBehaviour {
 
-    private RectTransform r;
+    private RectTransform introRect;
     private Image bg;
     public RectTransform logo;
     public RectTransform leftGun;
@@ -18,14 +18,14 @@ public class IntroAnimation : MonoBehaviour {
     void Start () {
         // Size and image come from this object, so the intro must sit on a full-canvas
         // RectTransform with an Image; the off-screen offsets below are measured from its rect.
-        r = GetComponent<RectTransform>();
+        introRect = GetComponent<RectTransform>();
         bg = GetComponent<Image>();
 
         // Start parks the logo 235 above the top edge and each gun 225 beyond its side edge, then
         // hides them until Play runs.
-        logo.localPosition = new Vector3(0, r.rect.size.y / 2 + 235, 0);
-        leftGun.localPosition = new Vector3(-r.rect.size.x / 2 - 225 , 26, 0);
-        rightGun.localPosition = new Vector3(r.rect.size.x / 2 + 225, 26, 0);
+        logo.localPosition = new Vector3(0, introRect.rect.size.y / 2 + 235, 0);
+        leftGun.localPosition = new Vector3(-introRect.rect.size.x / 2 - 225 , 26, 0);
+        rightGun.localPosition = new Vector3(introRect.rect.size.x / 2 + 225, 26, 0);
 
         logo.gameObject.SetActive(false);
         leftGun.gameObject.SetActive(false);
@@ -42,12 +42,12 @@ public class IntroAnimation : MonoBehaviour {
         yield return new WaitForEndOfFrame();
 
         // POS RESET
-        logo.localPosition = new Vector3(0, r.rect.size.y / 2 + 235, 0);
-        leftGun.localPosition = new Vector3(-r.rect.size.x / 2 - 225, 26, 0);
-        rightGun.localPosition = new Vector3(r.rect.size.x / 2 + 225, 26, 0);
+        logo.localPosition = new Vector3(0, introRect.rect.size.y / 2 + 235, 0);
+        leftGun.localPosition = new Vector3(-introRect.rect.size.x / 2 - 225, 26, 0);
+        rightGun.localPosition = new Vector3(introRect.rect.size.x / 2 + 225, 26, 0);
 
         // The canvas size is stored globally here, so it is only set once the intro has played.
-        GameController.canvasSize = r.rect.size;
+        GameController.canvasSize = introRect.rect.size;
 
         // SHOW
         logo.gameObject.SetActive(true);
@@ -78,7 +78,7 @@ public class IntroAnimation : MonoBehaviour {
         yield return new WaitForSeconds(0.8f);
 
         //HIDE
-        logo.DOLocalMoveY(r.rect.size.y / 2 + 235, 0.4f, false);
+        logo.DOLocalMoveY(introRect.rect.size.y / 2 + 235, 0.4f, false);
 
         yield return new WaitForSeconds(0.15f);
 
@@ -87,8 +87,8 @@ public class IntroAnimation : MonoBehaviour {
 
         // The guns gather at x 0 and then drop below the bottom edge, mirroring the logo's exit
         // above.
-        leftGun.DOLocalMoveY(-r.rect.size.y / 2 - 235, 0.55f, false);
-        rightGun.DOLocalMoveY(-r.rect.size.y / 2 - 235, 0.55f, false);
+        leftGun.DOLocalMoveY(-introRect.rect.size.y / 2 - 235, 0.55f, false);
+        rightGun.DOLocalMoveY(-introRect.rect.size.y / 2 - 235, 0.55f, false);
 
         yield return new WaitForSeconds(0.35f);
 
