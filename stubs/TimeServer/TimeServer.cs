@@ -68,7 +68,7 @@ public class TimeServer
             }
             try
             {
-                long now = DateTime.UtcNow.Ticks / 10000 + (long)(days * 86400000.0);
+                long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond + (long)(days * TimeSpan.MillisecondsPerDay);
                 byte[] body = Encoding.UTF8.GetBytes(now.ToString(CultureInfo.InvariantCulture));
                 context.Response.ContentType = "text/plain";
                 context.Response.ContentLength64 = body.Length;
