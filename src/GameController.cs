@@ -1250,7 +1250,7 @@ public class GameController : MonoBehaviour
         {
             return;
         }
-        if (TUTORIAL_ON && PlayerController.Data.lines == 9)
+        if (TUTORIAL_ON && PlayerController.Data.lines == PlayerController.Player.MAX_NUM_OF_LINES)
         {
             return;
         }
@@ -1263,7 +1263,7 @@ public class GameController : MonoBehaviour
         {
             gameBarsController.cyclePaylines();
         }
-        if (TUTORIAL_ON && tutorialState == 3 && PlayerController.Data.lines == 9)
+        if (TUTORIAL_ON && tutorialState == 3 && PlayerController.Data.lines == PlayerController.Player.MAX_NUM_OF_LINES)
         {
             StartCoroutine(delayedTestClick());
         }
