@@ -742,15 +742,11 @@ public class GameController : MonoBehaviour
             // includes the animated increments.
             PlayerController.Data.currentWin = tempCoins * 2;
         }
-        else if (PlayerController.Data.numberOfFreeSpins > 0)
-        {
-            // During free spins the win adds onto the running total from earlier free spins.
-            PlayerController.Data.currentWin = tempCoins + getCurrentWin();
-        }
         else
         {
             // This overwrites the animated increments with the exact sum of the earlier win and
-            // this spin's win.
+            // this spin's win; during free spins the earlier win is the running total from earlier
+            // free spins.
             PlayerController.Data.currentWin = tempCoins + getCurrentWin();
         }
         TextController.Texts.reloadCoinsValues();
